@@ -8,7 +8,7 @@ namespace BradeNo
     {
         public const string Auth0ClientId = "YOUR_AUTH0_CLIENT_ID";
         public const string Auth0Domain = "your-tenant.auth0.example";
-        public const string ServerApiUrl = "https://mobile-api.example/api/Mobile/";
+        public static string ServerApiUrl = "https://mobile-api.example/api/Mobile/";
         public const string StripeApiKey = "YOUR_STRIPE_API_KEY";
         public const string ApiToken = "YOUR_API_TOKEN";
         private string _signUpUrl = "";

@@ -1,0 +1,7 @@
+namespace BradeNo.Dtos
+{
+    public class ConfigDto
+    {
+        public string ConfigValue { get; set; }
+    }
+}
