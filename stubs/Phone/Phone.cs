@@ -170,6 +170,7 @@ public class Phone : SynchronizationContext, IPlatformServices, ISystemResources
     {
         Run(() => app?.MainPage?.SendDisappearing());
         MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+        SetSynchronizationContext(null);
     }
 
     // The main thread's synchronization context: work posted to it runs in Run's loop.
