@@ -88,8 +88,8 @@ public class Phone : SynchronizationContext, IPlatformServices, ISystemResources
 
     void Tab(string title)
     {
-        var tabs = (TabbedPage)app.MainPage;
-        var page = tabs.Children.FirstOrDefault(p => p.Title == title) ?? throw new ArgumentException("No tab " + title);
+        var tabs = app.MainPage as TabbedPage;
+        var page = tabs?.Children.FirstOrDefault(p => p.Title == title) ?? throw new ArgumentException("No tab " + title);
         tabs.CurrentPage.SendDisappearing();
         tabs.CurrentPage = page;
         page.SendAppearing();
