@@ -1,7 +1,6 @@
 using Auth0.OidcClient;
 using BradeNo.Models;
 using BradeNo.Services;
-using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
