@@ -71,10 +71,8 @@ namespace BradeNo.Tests
         [Fact]
         public void ReturningUserOpensMainPageAtOnce()
         {
-            using (var session = new Session())
+            using (var session = SignedIn())
             {
-                session.Start();
-                session.SignIn("ann@example.com");
 
                 Assert.Contains("tabs: [Check In] | Profile", session.Start());
             }
@@ -95,10 +93,8 @@ namespace BradeNo.Tests
         [Fact]
         public void ProfileShowsUserAndLogoutAsksThenRemovesProfile()
         {
-            using (var session = new Session())
+            using (var session = SignedIn())
             {
-                session.Start();
-                session.SignIn("ann@example.com");
                 string screen = session.Phone.Do("tab Profile");
                 Assert.Contains("entry: Ann\nlabel: Last Name:\nentry: Lee\nlabel: Email:\nentry: ann@example.com", screen);
                 Assert.Contains("label: v1.0.0.0", screen);
@@ -117,10 +113,8 @@ namespace BradeNo.Tests
         [Fact]
         public void GpsFindsShelterOnlyWithin100Yards()
         {
-            using (var session = new Session())
+            using (var session = SignedIn())
             {
-                session.Start();
-                session.SignIn("ann@example.com");
 
                 string far = session.Phone.Do("gps 35.4700 -97.5164");
                 Assert.Contains("button: CHECK IN (disabled)", far);
@@ -135,7 +129,7 @@ namespace BradeNo.Tests
         [Fact]
         public void CheckInSavesAndSyncsLogThenEnablesCheckOut()
         {
-            using (var session = new Session())
+            using (var session = SignedIn())
             {
                 CheckIn(session);
                 Assert.Contains("button: CHECK OUT\n", session.Phone.Do("tap Ok"));
@@ -148,7 +142,7 @@ namespace BradeNo.Tests
         [Fact]
         public void CheckOutRecordsOnlyWhenConfirmed()
         {
-            using (var session = new Session())
+            using (var session = SignedIn())
             {
                 CheckIn(session);
                 session.Phone.Do("tap Ok");
@@ -168,10 +162,8 @@ namespace BradeNo.Tests
         [Fact]
         public void UnreachableServerKeepsSheltersAndLogsUntilResumeSyncsThem()
         {
-            using (var session = new Session())
+            using (var session = SignedIn())
             {
-                session.Start();
-                session.SignIn("ann@example.com");
                 AppConfig.ServerApiUrl = "http://127.0.0.1:9/api/Mobile/";
 
                 CheckIn(session);
@@ -186,13 +178,16 @@ namespace BradeNo.Tests
             }
         }
 
+        static Session SignedIn()
+        {
+            var session = new Session();
+            session.Start();
+            session.SignIn("ann@example.com");
+            return session;
+        }
+
         static void CheckIn(Session session)
         {
-            if (session.Phone == null)
-            {
-                session.Start();
-                session.SignIn("ann@example.com");
-            }
             session.Phone.Do("gps " + TownHall);
             Assert.Contains("alert: Check In Successful", session.Phone.Do("tap CHECK IN"));
         }

@@ -40,10 +40,10 @@ namespace BradeNo.Tests
         }
 
         /// <summary>Types the line that the sign-in stand-in reads, then taps.</summary>
-        public string SignIn(string email, string tap = "LOGIN")
+        public string SignIn(string email)
         {
             Console.SetIn(new StringReader(email + "\n"));
-            return Phone.Do("tap " + tap);
+            return Phone.Do("tap LOGIN");
         }
 
         public List<T> Rows<T>() where T : new()
