@@ -131,7 +131,10 @@ namespace BradeNo
             }
             catch (Exception ex)
             {
-
+                // A sign-in that throws, such as on a network or database failure, returns to the
+                // login screen so LOGIN and resume work again.
+                isLoggingIn = false;
+                ActivityVM.IsBusy = false;
             }
         }
 

@@ -1,4 +1,5 @@
 using BradeNo.Models;
+using SQLite;
 using System.Linq;
 using Xunit;
 
@@ -48,7 +49,7 @@ namespace BradeNo.Tests
         }
 
         [Fact]
-        public void LoginRejectsUnknownOrCancelledThenSavesKnownProfile()
+        public void LoginRejectsUnknownCancelledOrFailedThenSavesKnownProfile()
         {
             using (var session = new Session())
             {
@@ -58,6 +59,14 @@ namespace BradeNo.Tests
                     Assert.Contains("alert: Invalid Login", session.SignIn(email));
                     Assert.Contains("button: LOGIN", session.Phone.Do("tap Ok"));
                     Assert.Empty(session.Rows<Profile>());
+                }
+
+                // A sign-in that throws (here the database is locked by another connection)
+                // leaves LOGIN usable.
+                using (var locker = new SQLiteConnection(session.DbPath))
+                {
+                    locker.Execute("BEGIN EXCLUSIVE");
+                    Assert.Contains("button: LOGIN", session.SignIn("ann@example.com"));
                 }
 
                 string screen = session.SignIn("ann@example.com");
