@@ -46,13 +46,13 @@ namespace BradeNo.Views
             shelterLog.UpdatedDateUtc = DateTimeOffset.Now;
             shelterLog.Synced = false;
             
-            // This enables CHECK OUT through its binding, before the save result is known.
-            ShelterVM.IsCheckedIn = true;
-
-            await ShelterVM.CheckInOutToShelter(App.ProfileVM.Prof.AppGroupId, true);
-
             if (await App.ShelterLogRepo.AddShelterLogAsync(shelterLog))
             {
+                // Only a saved log enables CHECK OUT, through its binding, and tells the server.
+                ShelterVM.IsCheckedIn = true;
+
+                await ShelterVM.CheckInOutToShelter(App.ProfileVM.Prof.AppGroupId, true);
+
                 await DisplayAlert("Check In Successful", "You have successfully Checked In to your shelter: " + ShelterVM.Site.ShelterName + "\nFirst Responders will be alerted to your status.", "Ok");
             }
             else
@@ -84,12 +84,12 @@ namespace BradeNo.Views
                 shelterLog.UpdatedDateUtc = DateTimeOffset.Now;
                 shelterLog.Synced = false;
 
-                ShelterVM.IsCheckedIn = false;
-
-                await ShelterVM.CheckInOutToShelter(App.ProfileVM.Prof.AppGroupId, false);
-
                 if (await App.ShelterLogRepo.AddShelterLogAsync(shelterLog))
                 {
+                    ShelterVM.IsCheckedIn = false;
+
+                    await ShelterVM.CheckInOutToShelter(App.ProfileVM.Prof.AppGroupId, false);
+
                     await DisplayAlert("Check Out Successful", "You have successfully Checked Out of your shelter: " + ShelterVM.Site.ShelterName + "\nFirst Responders will be alerted to your status.", "Ok");
                 }
                 else
