@@ -78,7 +78,7 @@ namespace BradeNo
         {
             try
             {
-                var config = await App.ConfigService.GetConfifByKeyAsync(configKey);
+                var config = await App.ConfigService.GetConfigByKeyAsync(configKey);
                 if (config != null)                     
                     return config.ConfigValue;
                 return null;

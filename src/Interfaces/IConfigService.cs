@@ -5,6 +5,6 @@ namespace BradeNo.Interfaces
 {
     public interface IConfigService
     {
-        Task<ConfigDto> GetConfifByKeyAsync(string configKey);
+        Task<ConfigDto> GetConfigByKeyAsync(string configKey);
     }
 }

@@ -22,7 +22,7 @@ namespace BradeNo.Services
                                                                     "Bearer", AppConfig.ApiToken);
         }
 
-        public async Task<ConfigDto> GetConfifByKeyAsync(string configKey)
+        public async Task<ConfigDto> GetConfigByKeyAsync(string configKey)
         {
             // A non-success status or any exception leaves this default instance, so callers get
             // it instead of an error.
