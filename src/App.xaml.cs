@@ -129,7 +129,7 @@ namespace BradeNo
                     MainPage = new MainPage();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // A sign-in that throws, such as on a network or database failure, returns to the
                 // login screen so LOGIN and resume work again.
